@@ -214,7 +214,7 @@ namespace ConnectionBuilder
 				tSw2.WriteLine("\t\t<TableMapping Table=\"" + tTableDef.Name + "\" Name=\"" + Namespace.Text + "." + tTableDef.Name + "\" PrimaryKey=\"id\" SequenceName=\"" + tTableDef.Name + "_seq\" Generator=\"sequence\">");
 				foreach(FieldDef tFieldDef in tTableDef.FieldDefs)
 				{
-					tSw2.WriteLine("\t\t\t<FieldMapping FieldName=\"" + tFieldDef.Name + "\">");
+					tSw2.WriteLine("\t\t\t<FieldMapping FieldName=\"" + tFieldDef.Name + "\"/>");
 
 					tSw.WriteLine("\t\tprivate " + tFieldDef.Type + " _" + tFieldDef.Name + ";");
 					tSw.WriteLine("\t\tpublic " + tFieldDef.Type + " " + tFieldDef.Name);

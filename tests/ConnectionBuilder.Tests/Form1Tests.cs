@@ -1,8 +1,8 @@
 using System;
 using System.Data.SqlClient;
 using System.IO;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using System.Xml;
 using Npgsql;
 using Xunit;
 
@@ -45,9 +45,10 @@ namespace ConnectionBuilder.Tests
 			Assert.Contains("public class customer", tCustomer);
 			Assert.Contains("public System.Decimal balance", tCustomer);
 			Assert.Contains("public System.Boolean shipped", File.ReadAllText("orders.cs"));
-			string tMapping = File.ReadAllText("GeneratedPersistConfig.xml");
-			Assert.Contains("<TableMapping Table=\"orders\" Name=\"Shop.Model.orders\"", tMapping);
-			Assert.Equal(5, Regex.Matches(tMapping, "<FieldMapping FieldName=").Count);
+			Assert.Contains("<TableMapping Table=\"orders\" Name=\"Shop.Model.orders\"", File.ReadAllText("GeneratedPersistConfig.xml"));
+			XmlDocument tMapping = new XmlDocument();
+			tMapping.Load("GeneratedPersistConfig.xml");
+			Assert.Equal(5, tMapping.GetElementsByTagName("FieldMapping", "http://persist.example/PersistConfig.xsd").Count);
 		}
 
 		[Fact]
