@@ -157,7 +157,7 @@ namespace ConnectionBuilder
 			tSw.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
 			tSw.WriteLine("<PersistSession xmlns=\"http://persist.example/PersistConfig.xsd\">");
 			tSw.WriteLine("\t<PersistConfig>");
-			switch(DbDriver.SelectedItem.ToString())
+			switch(DbDriver.Text)
 			{
 				case  "SQL Server":
 					tSw.WriteLine("<DbProvider>SqlServer</DbProvider>");
@@ -181,7 +181,7 @@ namespace ConnectionBuilder
 			tSw2.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
 			tSw2.WriteLine("<PersistSession xmlns=\"http://persist.example/PersistConfig.xsd\">");
 			tSw2.WriteLine("\t<PersistConfig>");
-			switch(DbDriver.SelectedItem.ToString())
+			switch(DbDriver.Text)
 			{
 				case  "SQL Server":
 					tSw2.WriteLine("<DbProvider>SqlServer</DbProvider>");

@@ -11,6 +11,8 @@ namespace ConnectionBuilder.Tests
 	// One class: each test changes the working directory, so they must not run in parallel.
 	public class Form1Tests
 	{
+		private static readonly string _connString = Environment.GetEnvironmentVariable("CONNECTIONBUILDER_DB") ?? "Host=127.0.0.1;Username=postgres;Database=postgres";
+
 		public Form1Tests()
 		{
 			string tDir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -31,14 +33,13 @@ namespace ConnectionBuilder.Tests
 		[Fact]
 		public void WritesClassesAndMappingForEachPostgreSqlTable()
 		{
-			string tConnString = Environment.GetEnvironmentVariable("CONNECTIONBUILDER_DB") ?? "Host=127.0.0.1;Username=postgres;Database=postgres";
-			using (NpgsqlConnection tConnection = new NpgsqlConnection(tConnString))
+			using (NpgsqlConnection tConnection = new NpgsqlConnection(_connString))
 			{
 				tConnection.Open();
 				new NpgsqlCommand("DROP TABLE IF EXISTS customer, orders; CREATE TABLE customer (id serial PRIMARY KEY, name varchar(40), balance numeric(10,2)); CREATE TABLE orders (id bigint PRIMARY KEY, shipped boolean)", tConnection).ExecuteNonQuery();
 			}
 
-			ClickMakeClasses("Npgsql (PostgreSQL)", tConnString);
+			ClickMakeClasses("Npgsql (PostgreSQL)", _connString);
 
 			string tCustomer = File.ReadAllText("customer.cs");
 			Assert.Contains("namespace Shop.Model", tCustomer);
@@ -49,6 +50,15 @@ namespace ConnectionBuilder.Tests
 			XmlDocument tMapping = new XmlDocument();
 			tMapping.Load("GeneratedPersistConfig.xml");
 			Assert.Equal(5, tMapping.GetElementsByTagName("FieldMapping", "http://persist.example/PersistConfig.xsd").Count);
+		}
+
+		[Fact]
+		public void NoDriverChosenReadsThroughTheDefaultProvider()
+		{
+			ClickMakeClasses(null, _connString);
+
+			Assert.DoesNotContain("<DbProvider>", File.ReadAllText("temp.xml"));
+			new XmlDocument().Load("GeneratedPersistConfig.xml");
 		}
 
 		[Fact]
